@@ -48,7 +48,8 @@ namespace UserMessage
                 if (_userSettings != null)
                     return;
 
-                var folder = Path.GetDirectoryName(typeof(UserMessageMethods).Assembly.Location);
+                // CodeBase names the library's own folder even when the host shadow-copies it.
+                var folder = Path.GetDirectoryName(new Uri(typeof(UserMessageMethods).Assembly.CodeBase).LocalPath);
                 var iniFile = new IniFile(Path.Combine(folder, "UserMessage.ini"));
                 if (!iniFile.Read())
                     throw new FileNotFoundException("Cannot read UserMessage.ini", Path.Combine(folder, "UserMessage.ini"));
