@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 namespace UserMessage.Tests
@@ -38,6 +40,23 @@ namespace UserMessage.Tests
                     else
                         Assert.Equal("", dialog.ProductsLabel.Text);
                 }
+            }
+        }
+
+        [Fact]
+        public void TheOkButtonIsHighlightedWhileThePointerIsOverIt()
+        {
+            var texts = new TranslationService(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Texts.xml"));
+            using (var dialog = new UserMessage(LicenseErrorType.LicenseError, UserMessageBrand.NOBRAND, texts, null))
+            {
+                var raise = typeof(Control).GetMethod("OnMouseEnter", BindingFlags.Instance | BindingFlags.NonPublic);
+                raise.Invoke(dialog.OkButton, new object[] { EventArgs.Empty });
+                Assert.Equal(ProjectImages.dialogknapp_flat_higlight.Size, dialog.OkButton.BackgroundImage.Size);
+
+                raise = typeof(Control).GetMethod("OnMouseLeave", BindingFlags.Instance | BindingFlags.NonPublic);
+                raise.Invoke(dialog.OkButton, new object[] { EventArgs.Empty });
+                Assert.Equal(ProjectImages.dialogknapp_flat.Size, dialog.OkButton.BackgroundImage.Size);
+                Assert.Equal(DialogResult.OK, dialog.OkButton.DialogResult);
             }
         }
     }
