@@ -50,9 +50,10 @@ namespace UserMessage
 
                 // CodeBase names the library's own folder even when the host shadow-copies it.
                 var folder = Path.GetDirectoryName(new Uri(typeof(UserMessageMethods).Assembly.CodeBase).LocalPath);
-                var iniFile = new IniFile(Path.Combine(folder, "UserMessage.ini"));
+                var iniFileName = Path.Combine(folder, "UserMessage.ini");
+                var iniFile = new IniFile(iniFileName);
                 if (!iniFile.Read())
-                    throw new FileNotFoundException("Cannot read UserMessage.ini", Path.Combine(folder, "UserMessage.ini"));
+                    throw new FileNotFoundException("Cannot read UserMessage.ini", iniFileName);
 
                 Log4NetLogger.Initialize(Path.Combine(folder, iniFile.Find("Files", "LogFile")));
                 Trace.Listeners.Add(new Log4netTraceListener());
