@@ -39,13 +39,9 @@ namespace UserMessage
 
         public void SetLanguageId(int languageId)
         {
-            // Only an existing LanguageId entry is overwritten; if the file has none, nothing is
-            // written and the call does nothing.
+            // A missing LanguageId entry counts as differing, so it is created.
             string storedLanguageStr = GetSettingValue("LanguageId");
-            if (storedLanguageStr == null)
-                return;
-
-            var storedLanguageId = int.Parse(storedLanguageStr);
+            int? storedLanguageId = storedLanguageStr == null ? (int?)null : int.Parse(storedLanguageStr);
             // The file is saved only when the value differs, which avoids rewriting it when the
             // language is unchanged.
             if (storedLanguageId != languageId)
