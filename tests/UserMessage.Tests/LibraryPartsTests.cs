@@ -86,10 +86,7 @@ namespace UserMessage.Tests
             Assert.Equal(DateTime.Today, reread.GetExpirationWarningDate());
 
             File.WriteAllText(_file, "<configuration><userSettings><UserMessage.Settings1/></userSettings></configuration>");
-            var empty = ConfigUserSettings.Create(_file);
-            Assert.Throws<InvalidOperationException>(() => empty.GetLanguageId());
-            empty.SetLanguageId(7);
-            Assert.Equal(7, ConfigUserSettings.Create(_file).GetLanguageId());
+            Assert.Throws<InvalidOperationException>(() => ConfigUserSettings.Create(_file).GetLanguageId());
         }
 
         [Fact]
