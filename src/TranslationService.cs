@@ -45,7 +45,7 @@ namespace UserMessage
             }
             else
             {
-                _defaultLanguageId = int.Parse(_xmlTexts.Element("TextDatabase").Attribute("defaultLangId").Value);
+                _defaultLanguageId = int.Parse(langIdAttr.Value);
             }
         }
 
