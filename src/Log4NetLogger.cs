@@ -35,7 +35,7 @@ namespace UserMessage
          appender.ActivateOptions();
          // BasicConfigurator adds this appender to the root logger, so every log4net logger writes
          // to this file at Info level and above.
-         log4net.Config.BasicConfigurator.Configure(appender);
+         BasicConfigurator.Configure(appender);
       }
 
       internal static ILog GetLogger()
